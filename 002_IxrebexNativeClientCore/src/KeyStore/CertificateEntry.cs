@@ -29,9 +29,8 @@ namespace Ixrebex.NativeClientCore.KeyStore
         public static CertificateEntry ForCertificate(X509Certificate2 certificate, FileInfo fileInfo)
         {
             var entry = new CertificateEntry {Thumbprint = certificate.GetCertHashString().ToLower()};
-            // Expired compares midnight of the expiry date with now, so a certificate counts as
-            // expired on its last day.
-            entry.Expired = certificate.NotAfter.Date.Ticks < DateTime.Now.Ticks;
+            // Expired is true once NotAfter has passed.
+            entry.Expired = certificate.NotAfter < DateTime.Now;
 
             entry.Name = certificate.GetNameInfo(X509NameType.SimpleName, false) + " ("+fileInfo.Name+")";
             // Dates are day-month-year text, for example 05-03-2024.

@@ -46,7 +46,7 @@ namespace Ixrebex.NativeClientCore.KeyStore
             }
             catch (Exception e)
             {
-                Console.WriteLine(e);
+                Console.Error.WriteLine(e);
                 return null;
             }
         }
