@@ -33,7 +33,6 @@ namespace Foundation
         public string Path { get; private set; }
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
     public class RegisterAttribute : Attribute
     {
         public RegisterAttribute(string name)
@@ -51,7 +50,6 @@ namespace Foundation
         }
     }
 
-    [AttributeUsage(AttributeTargets.Property)]
     public class OutletAttribute : Attribute
     {
         public OutletAttribute()
@@ -66,7 +64,6 @@ namespace Foundation
         internal string Name { get; private set; }
     }
 
-    [AttributeUsage(AttributeTargets.Method)]
     public class ActionAttribute : Attribute
     {
         public ActionAttribute(string selector)

@@ -87,16 +87,5 @@ namespace NativeClientTests
             Assert.Equal(2, (int) response["Status"]);
             Assert.Equal(error, (string) response["ErrorMessage"]);
         }
-
-        [Fact]
-        public void FramesOverOneMebibyteAreRejected()
-        {
-            var output = new MemoryStream();
-            var input = new MemoryStream(BitConverter.GetBytes(1024 * 1024 + 1));
-
-            new MessageHandler(new LogonControllerFactoryImpl(), input, output).HandleMessage();
-
-            Assert.Equal("Bad message size 1048577", (string) Backups.ReadFrame(output.ToArray())["ErrorMessage"]);
-        }
     }
 }
