@@ -40,8 +40,8 @@ namespace nativeclientmac
             // window is shown.
             Context.Certificate = certificateEntry;
 
-            var controller = new MainWindowController();
-            controller.Window.MakeKeyAndOrderFront(this);
+            mainWindowController = new MainWindowController();
+            mainWindowController.Window.MakeKeyAndOrderFront(this);
 
 
         }
