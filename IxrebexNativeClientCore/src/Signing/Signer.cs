@@ -2,7 +2,8 @@ using System;
 using System.Text;
 using Ixrebex.NativeClientCore.KeyStore;
 using Ixrebex.NativeClientCore.Messages;
-using NetBouncy = Org.BouncyCastle;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
 
 namespace Ixrebex.NativeClientCore.Signing
@@ -38,9 +39,9 @@ namespace Ixrebex.NativeClientCore.Signing
             request.Signature = Convert.ToBase64String(signature);
         }
 
-        private NetBouncy.Crypto.ISigner GetSigner(bool forSigning)
+        private ISigner GetSigner(bool forSigning)
         {
-            var signer = NetBouncy.Security.SignerUtilities.GetSigner("SHA256withRSA");
+            var signer = SignerUtilities.GetSigner("SHA256withRSA");
             if (forSigning)
             {
                 signer.Init(true, keyAndCertificate.Key);
