@@ -14,13 +14,13 @@ namespace Ixrebex.NativeClientCore.Signing
     /// </summary>
     public class Signer
     {
-        private readonly LogonResponse request;
+        private readonly LogonResponse response;
         private readonly KeyAndCertificate keyAndCertificate;
 
-        public Signer(KeyAndCertificate entry, LogonResponse request)
+        public Signer(KeyAndCertificate keyAndCertificate, LogonResponse response)
         {
-            keyAndCertificate = entry;
-            this.request = request;
+            this.keyAndCertificate = keyAndCertificate;
+            this.response = response;
         }
 
         /// <summary>
@@ -29,14 +29,14 @@ namespace Ixrebex.NativeClientCore.Signing
         /// </summary>
         public void Sign()
         {
-            request.Signer = Convert.ToBase64String(keyAndCertificate.Certificate.GetEncoded());
+            response.Signer = Convert.ToBase64String(keyAndCertificate.Certificate.GetEncoded());
             var normalized = GetNormalized();
             // Signing and verifying must build the same normalized bytes and use the same
             // algorithm, or verification fails.
             var signer = GetSigner(true);
             signer.BlockUpdate(normalized, 0, normalized.Length);
             var signature = signer.GenerateSignature();
-            request.Signature = Convert.ToBase64String(signature);
+            response.Signature = Convert.ToBase64String(signature);
         }
 
         private ISigner GetSigner(bool forSigning)
@@ -50,7 +50,7 @@ namespace Ixrebex.NativeClientCore.Signing
             {
                 // Verification takes the public key from the Base64 certificate stored in the
                 // response, not from the key pair.
-                var certificate = new X509CertificateParser().ReadCertificate(Convert.FromBase64String(request.Signer));
+                var certificate = new X509CertificateParser().ReadCertificate(Convert.FromBase64String(response.Signer));
                 signer.Init(false, certificate.GetPublicKey());
             }
             return signer;
@@ -63,8 +63,8 @@ namespace Ixrebex.NativeClientCore.Signing
         private byte[] GetNormalized()
         {
             var builder = new StringBuilder();
-            builder.Append("Challenge").Append(request.Challenge);
-            builder.Append("LogonTo").Append(request.LogonTo);
+            builder.Append("Challenge").Append(response.Challenge);
+            builder.Append("LogonTo").Append(response.LogonTo);
             var normalized = builder.ToString();
             return Encoding.UTF8.GetBytes(normalized);
         }
@@ -78,7 +78,7 @@ namespace Ixrebex.NativeClientCore.Signing
             var normalized = GetNormalized();
             var signer = GetSigner(false);
             signer.BlockUpdate(normalized, 0, normalized.Length);
-            return signer.VerifySignature(Convert.FromBase64String(request.Signature));
+            return signer.VerifySignature(Convert.FromBase64String(response.Signature));
         }
     }
 }
