@@ -76,9 +76,9 @@ namespace Ixrebex.NativeClientCore.KeyStore
             {
                 throw new ArgumentException("Wrong password");
             }
-            var enumm = p12store.Aliases.GetEnumerator();
-            enumm.MoveNext();
-            var alias = (string) enumm.Current;
+            var aliases = p12store.Aliases.GetEnumerator();
+            aliases.MoveNext();
+            var alias = (string) aliases.Current;
             return p12store.GetKey(alias);
         }
 
@@ -89,9 +89,9 @@ namespace Ixrebex.NativeClientCore.KeyStore
             {
                 throw new ArgumentException("Wrong password");
             }
-            var enumm = p12store.Aliases.GetEnumerator();
-            enumm.MoveNext();
-            var alias = (string)enumm.Current;
+            var aliases = p12store.Aliases.GetEnumerator();
+            aliases.MoveNext();
+            var alias = (string)aliases.Current;
             return p12store.GetCertificate(alias);
         }
     }

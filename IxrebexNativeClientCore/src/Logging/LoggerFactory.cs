@@ -92,8 +92,8 @@ namespace Ixrebex.NativeClientCore.Logging
 
         private static string GetLogFolderPath()
         {
-            var programFilesPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            return Path.Combine(programFilesPath, "IXREBEX");
+            var localApplicationDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            return Path.Combine(localApplicationDataPath, "IXREBEX");
         }
 
         /// <summary>

@@ -24,9 +24,9 @@ namespace Ixrebex.NativeClientCore.Messages
         private string ReadMessageString()
         {
             // Disposing the BinaryReader also closes the input stream.
-            using (var buffer = new BinaryReader(input, Encoding.UTF8))
+            using (var reader = new BinaryReader(input, Encoding.UTF8))
             {
-                var length = buffer.ReadInt32();
+                var length = reader.ReadInt32();
                 // Allowed sizes are 1 to 1048576 bytes; zero, negative and larger lengths are
                 // rejected.
                 if (length < 1 || length > 1024*1024)
@@ -34,7 +34,7 @@ namespace Ixrebex.NativeClientCore.Messages
                     throw new ArgumentException("Bad message size " + length);
                 }
 
-                var messageBytes = buffer.ReadBytes(length);
+                var messageBytes = reader.ReadBytes(length);
                 return Encoding.UTF8.GetString(messageBytes);
             }
         }
