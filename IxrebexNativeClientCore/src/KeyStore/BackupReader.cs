@@ -111,8 +111,7 @@ namespace Ixrebex.NativeClientCore.KeyStore
 
         public string GetSubjectCommonName()
         {
-            var v = new X509Certificate2(Certificate);
-            return v.GetNameInfo(X509NameType.SimpleName, false);
+            return new X509Certificate2(Certificate).GetNameInfo(X509NameType.SimpleName, false);
         }
 
         public string GetP12FileName()

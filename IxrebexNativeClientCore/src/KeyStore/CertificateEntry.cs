@@ -44,8 +44,7 @@ namespace Ixrebex.NativeClientCore.KeyStore
 
         public bool IsPasswordValid(string password)
         {
-            var p12 = GetP12(password);
-            return p12 != null;
+            return GetP12(password) != null;
         }
 
         /// <summary>

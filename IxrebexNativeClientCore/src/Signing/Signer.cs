@@ -65,8 +65,7 @@ namespace Ixrebex.NativeClientCore.Signing
             var builder = new StringBuilder();
             builder.Append("Challenge").Append(response.Challenge);
             builder.Append("LogonTo").Append(response.LogonTo);
-            var normalized = builder.ToString();
-            return Encoding.UTF8.GetBytes(normalized);
+            return Encoding.UTF8.GetBytes(builder.ToString());
         }
 
         /// <summary>
